@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class MapController : MonoBehaviour
+{
+	bool isLoaded;
+
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+		// Spawns the saved plane once. Without a saved config the scene returns to the menu.
+		if(!isLoaded)
+		{
+			if(PlayerPrefs.GetString("lastConfig.config") != string.Empty)
+			{
+				PlaneConfig restoreConfig = PlaneConfig.Last();
+				string[] position = PlayerPrefs.GetString("lastConfig.position").Split(new char[]{','});
+				string[] rotation = PlayerPrefs.GetString("lastConfig.rotation").Split(new char[]{','});
+				Vector3 pos = new Vector3(float.Parse(position[0]), float.Parse(position[1]), float.Parse(position[2]));
+				Vector3 rot = new Vector3(float.Parse(rotation[0]), float.Parse(rotation[1]), float.Parse(rotation[2]));
+
+				Singleton<AirTrafficController>.Instance.Create(restoreConfig, pos, rot);
+
+				isLoaded = true;
+			}
+			else
+			{
+				Application.LoadLevel("Menu");
+			}
+		}
+	}
+}
