@@ -1,10 +1,7 @@
-using Ferr;
 using System;
-using Poly2Tri;
 using SimpleJSON;
 using UnityEngine;
 
-using ProBuilder2.Common;
 
 /*
  * class PlaneComponent
@@ -369,4 +366,10 @@ public class PlaneConfig { //relevant properties of our plane configuration.
 			notes			= PlayerPrefs.GetString("lastConfig.notes")
 		};
 	}
+}
+
+[Serializable]
+public class SpawnPoint { // a named place and heading to start a flight from.
+	public Vector3 position;
+	public Vector3 euler;
 }

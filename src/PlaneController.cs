@@ -1,8 +1,5 @@
 using UnityEngine;
-using ProBuilder2.Common;
-using ProBuilder2.MeshOperations;
 using System;
-using Poly2Tri;
 using System.Collections.Generic;
 
 /**
