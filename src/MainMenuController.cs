@@ -17,6 +17,8 @@ public class MainMenuController : MonoBehaviour
 	void Start()
 	{
 		ready = true;
+		// An empty id asks the service for the list of planes.
+		Singleton<PlaneLoader>.Instance.LoadPlanes(string.Empty);
 	}
 
 	void Update()
