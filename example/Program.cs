@@ -150,8 +150,9 @@ public static class Program
 
 	static bool Describe(GameObject go, string path)
 	{
-		if (go.GetComponent<UILabel>() != null)
-			Console.WriteLine("{0}: \"{1}\"", path, go.GetComponent<UILabel>().text);
+		UILabel label = go.GetComponent<UILabel>();
+		if (label != null)
+			Console.WriteLine("{0}: \"{1}\"{2}", path, label.text, label.color == Color.white ? string.Empty : " " + label.color);
 		else if (go.GetComponent<UIInput>() != null)
 			Console.WriteLine("{0}: \"{1}\"", path, go.GetComponent<UIInput>().value);
 		else if (go.GetComponent<UIToggle>() != null)

@@ -83,8 +83,9 @@ public static class Scenes
 		wing.physicalObj.AddComponent<Box>();
 		wing.physicalObj.AddComponent<BoxCollider>();
 		wing.leadingEdge = Child("leadingEdge", wing.transform).transform;
-		wing.trailingEdge = Child("trailingEdge", wing.transform).transform;
 		wing.aileron = Child("aileron", wing.transform).AddComponent<Aileron>();
+		// The trailing edge rides on the aileron, so a deflected aileron turns the chord.
+		wing.trailingEdge = Child("trailingEdge", wing.aileron.transform).transform;
 		wing.aileron.depth = 0.4f;
 		wing.aileron.physicalObj = Mesh(wing.aileron.transform, wing);
 		wing.aileron.physicalObj.AddComponent<Box>();
@@ -284,6 +285,8 @@ public static class Scenes
 		Common();
 		BuildCamera buildCamera = MakeCamera("BuildCamera", new Vector3(0f, 0f, -10f), Vector3.zero).AddComponent<BuildCamera>();
 
+		// The editor starts before its UI, which then hides every menu but the hierarchy and file menus.
+		BuildController build = Add<BuildController>("BuildController");
 		BuildUI ui = Add<BuildUI>("BuildUI");
 		UIHierarchyMenu hierarchy = Add<UIHierarchyMenu>("UIHierarchyMenu", ui.transform);
 		hierarchy.hierarchyLabelPrefab = hierarchyLabelPrefab;
@@ -303,7 +306,6 @@ public static class Scenes
 		file.saveMenu = ui.saveMenu;
 		ui.fileMenu = Widgets(file);
 
-		BuildController build = Add<BuildController>("BuildController");
 		build.buildCamera = buildCamera;
 		build.planePrefab = planePrefab;
 		build.unselectedMat = unselectedMat;

@@ -307,8 +307,7 @@ public class UIEditMenu : UIBuildMenu
 			y = float.Parse(cogInput[1].value);
 			z = float.Parse(cogInput[2].value);
 			editComponent.centerOfGravity.localPosition = new Vector3(x, y, z);
-			// Mass is parsed as an int, so text with a fraction such as "1.5" throws here.
-			int massValue = int.Parse(massInput.value);
+			float massValue = float.Parse(massInput.value);
 			editComponent.mass = massValue;
 			bool breakable = breakableToggle.value;
 			editComponent.isBreakable = breakable;

@@ -48,6 +48,11 @@ static class TestGame
 		return AirTrafficController.Instance.currentController;
 	}
 
+	public static T Find<T>() where T : UnityEngine.Object
+	{
+		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+	}
+
 	/// <summary>
 	/// Presses and releases a key over two frames.
 	/// </summary>

@@ -36,13 +36,13 @@ public class WebTests
 		UISaveMenu saveMenu;
 		string url = SaveNewDesign(out saveMenu).config.url;
 		TestGame.Start("Menu");
-		Scenes.Frames(3);
+		Scenes.Frames(6);
 
 		MainMenuController menu = (MainMenuController)UnityEngine.Object.FindObjectOfType(typeof(MainMenuController));
 		int index = Array.IndexOf(menu.planeList.texts, string.Format("New Plane ({0})", url));
 		Assert.True(index >= 0);
 		menu.planeList.selectedIndex = index;
-		Scenes.Frames(4);
+		Scenes.Frames(6);
 
 		PlaneController preview = AirTrafficController.Instance.currentController;
 		Assert.Equal(url, preview.config.url);

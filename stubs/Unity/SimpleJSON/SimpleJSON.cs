@@ -8,20 +8,20 @@ using System.Text.Json;
 namespace SimpleJSON
 {
 	/// <summary>
-	/// A JSON value. Looking up a missing key or index gives null, and comparing a node with a
-	/// string compares its Value.
+	/// A JSON value. Looking up a missing key or index gives a node that equals null and reads as
+	/// empty, and comparing a node with a string compares its Value.
 	/// </summary>
 	public abstract class JSONNode
 	{
 		public virtual JSONNode this[string key]
 		{
-			get { return null; }
+			get { return JSONMissing.Node; }
 			set { throw new InvalidOperationException("Not a JSON object: " + GetType().Name); }
 		}
 
 		public virtual JSONNode this[int index]
 		{
-			get { return null; }
+			get { return JSONMissing.Node; }
 			set { throw new InvalidOperationException("Not a JSON array or object: " + GetType().Name); }
 		}
 
@@ -105,11 +105,13 @@ namespace SimpleJSON
 		public static implicit operator JSONNode(string s) { return s == null ? null : new JSONData(s); }
 		public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }
 
-		/// <summary>Null equals a null node; a string compares with Value; otherwise reference equality.</summary>
+		/// <summary>Null equals a missing node; a string compares with Value; otherwise reference equality.</summary>
 		public static bool operator ==(JSONNode a, object b)
 		{
-			if (b is string s) return (object)a != null && a.Value == s;
-			return ReferenceEquals(a, b);
+			bool aNull = a is null || a is JSONMissing;
+			if (b is string s) return !aNull && a.Value == s;
+			bool bNull = b is null || b is JSONMissing;
+			return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
 		}
 
 		public static bool operator !=(JSONNode a, object b) { return !(a == b); }
@@ -161,15 +163,15 @@ namespace SimpleJSON
 			get
 			{
 				int i = IndexOf(key);
-				return i < 0 ? null : items[i].Value;
+				return i < 0 ? JSONMissing.Node : items[i].Value;
 			}
 			set { Add(key, value); }
 		}
 
-		/// <summary>The i-th value in insertion order; null when out of range.</summary>
+		/// <summary>The i-th value in insertion order; missing when out of range.</summary>
 		public override JSONNode this[int index]
 		{
-			get { return index < 0 || index >= items.Count ? null : items[index].Value; }
+			get { return index < 0 || index >= items.Count ? JSONMissing.Node : items[index].Value; }
 			set { items[index] = new KeyValuePair<string, JSONNode>(items[index].Key, value); }
 		}
 
@@ -200,15 +202,23 @@ namespace SimpleJSON
 		}
 	}
 
+	/// <summary>What a missing key or index gives: it equals null, and reads as empty and zero.</summary>
+	class JSONMissing : JSONNode
+	{
+		internal static readonly JSONMissing Node = new JSONMissing();
+
+		internal override void Write(StringBuilder sb) { sb.Append("null"); }
+	}
+
 	/// <summary>A JSON array.</summary>
 	public class JSONArray : JSONNode
 	{
 		readonly List<JSONNode> list = new List<JSONNode>();
 
-		/// <summary>The element; null when out of range. Setting out of range appends.</summary>
+		/// <summary>The element; missing when out of range. Setting out of range appends.</summary>
 		public override JSONNode this[int index]
 		{
-			get { return index < 0 || index >= list.Count ? null : list[index]; }
+			get { return index < 0 || index >= list.Count ? JSONMissing.Node : list[index]; }
 			set
 			{
 				if (index < 0 || index >= list.Count) list.Add(value);
