@@ -83,11 +83,6 @@ namespace PlaneService
 							fields[field] = value;
 					}
 				}
-				else if (req.HasFormContentType)
-				{
-					foreach (KeyValuePair<string, StringValues> f in await req.ReadFormAsync())
-						fields[f.Key] = f.Value.ToString();
-				}
 				string Field(string key) => fields.TryGetValue(key, out string v) ? v : string.Empty;
 
 				Plane plane;

@@ -111,12 +111,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Frames(int count)
-		{
-			for (int i = 0; i < count; i++)
-				Frame();
-		}
-
 		/// <summary>
 		/// Drops every object, the PlayerPrefs, the input and the clock: a fresh engine for a test.
 		/// </summary>

@@ -170,16 +170,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in components)
-			{
-				if (type.IsInstanceOfType(c) && !c.destroyed)
-					return c;
-			}
-			return null;
-		}
-
 		public T[] GetComponentsInChildren<T>() where T : class
 		{
 			List<T> found = new List<T>();
@@ -265,11 +255,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : class
 		{
 			return go.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return go.GetComponent(type);
 		}
 
 		public T[] GetComponentsInChildren<T>() where T : class

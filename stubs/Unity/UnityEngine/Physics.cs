@@ -335,7 +335,7 @@ namespace UnityEngine
 					KeyValuePair<Collider, Rigidbody> pair = new KeyValuePair<Collider, Rigidbody>(trigger, body);
 					Collider bodyCollider = body.GetComponent<Collider>();
 					Vector3 local = trigger.transform.InverseTransformPoint(body.transform.position) - center;
-					bool isInside = bodyCollider != null && body != null && Mathf.Abs(local.x) <= half.x && Mathf.Abs(local.y) <= half.y && Mathf.Abs(local.z) <= half.z;
+					bool isInside = bodyCollider != null && Mathf.Abs(local.x) <= half.x && Mathf.Abs(local.y) <= half.y && Mathf.Abs(local.z) <= half.z;
 					if (isInside && inside.Add(pair))
 						trigger.gameObject.SendMessage("OnTriggerEnter", bodyCollider);
 					else if (!isInside)

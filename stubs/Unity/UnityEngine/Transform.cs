@@ -120,16 +120,6 @@ namespace UnityEngine
 			return children[index];
 		}
 
-		public Transform Find(string childName)
-		{
-			foreach (Transform child in children)
-			{
-				if (child.name == childName)
-					return child;
-			}
-			return null;
-		}
-
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			return position + rotation * Vector3.Scale(lossyScale, point);
@@ -140,16 +130,6 @@ namespace UnityEngine
 			Vector3 local = Quaternion.Inverse(rotation) * (point - position);
 			Vector3 scale = lossyScale;
 			return new Vector3(Divide(local.x, scale.x), Divide(local.y, scale.y), Divide(local.z, scale.z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		public void Rotate(float xAngle, float yAngle, float zAngle)
