@@ -45,9 +45,10 @@ public class UIFileMenu : UIBuildMenu
 	public void OnSaveNewClicked()
 	{
 		PlaneController plane = BuildController.Instance.planeController;
-		// Clearing the url makes this save go out without the current link. The url from the save
-		// response then replaces it.
-		plane.config.url = string.Empty;
+		// A copy with a cleared url makes this save go out without the current link, and leaves the
+		// config registered under that link as it was. The url from the save response then replaces it.
+		PlaneConfig c = plane.config;
+		plane.config = new PlaneConfig(){dbid = c.dbid, config = c.config, name = c.name, isPublished = c.isPublished, author = c.author, notes = c.notes};
 		
 		OnSaveClicked();
 	}

@@ -295,10 +295,15 @@ public class BuildTests
 		UISaveMenu saveMenu;
 		PlaneController plane = WebTests.SaveNewDesign(out saveMenu);
 		string first = plane.config.url;
+		plane.name = "Heron";
 		BuildController.Instance.fileMenu.OnSaveNewClicked();
 		Scenes.Frames(3);
 		Assert.NotEqual(first, plane.config.url);
 		Assert.StartsWith("Save successful.", saveMenu.responseLabel.text);
+		UIEditMenu edit = TestGame.Find<UIEditMenu>();
+		edit.OnAttachmentSelectPlaneClicked();
+		Assert.Contains("New Plane (" + first + ")", edit.attachmentPlaneList.texts);
+		Assert.Contains("Heron (" + plane.config.url + ")", edit.attachmentPlaneList.texts);
 
 		TestGame.Find<UIPublishMenu>().OnPublishClicked();
 		Scenes.Frames(3);
