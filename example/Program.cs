@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -127,13 +128,35 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Prints what the object shows, then what each active widget below it shows.
+	/// Prints what the object shows, then what each active widget below it shows, then the lines
+	/// that its scripts draw outside it.
 	/// </summary>
 	static void Show(GameObject go, string path)
 	{
 		if (!Describe(go, path))
 			Console.WriteLine("{0}: {1} at {2}", path, go.activeInHierarchy ? "active" : "inactive", go.transform.position);
 		ShowChildren(go.transform, path);
+		foreach (MonoBehaviour script in go.GetComponentsInChildren<MonoBehaviour>())
+		{
+			for (Type t = script.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					LineRenderer line = f.GetValue(script) as LineRenderer;
+					// A line drawn at the scene's root, as the force lines are, is shown under the script's field.
+					if (line != null && line.gameObject.activeInHierarchy && line.transform.parent == null)
+						Points(script.name + "." + f.Name, line);
+				}
+			}
+		}
+	}
+
+	static void Points(string path, LineRenderer line)
+	{
+		Console.Write("{0}: line", path);
+		for (int i = 0; i < line.positionCount; i++)
+			Console.Write(" " + line.GetPosition(i));
+		Console.WriteLine();
 	}
 
 	static void ShowChildren(Transform parent, string path)
@@ -166,6 +189,8 @@ public static class Program
 			for (int i = 0; i < list.texts.Length; i++)
 				Console.WriteLine("{0} {1}", i == list.selectedIndex ? ">" : " ", list.texts[i]);
 		}
+		else if (go.GetComponent<LineRenderer>() != null)
+			Points(path, go.GetComponent<LineRenderer>());
 		else
 			return false;
 		return true;

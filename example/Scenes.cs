@@ -74,6 +74,8 @@ public static class Scenes
 		planePrefab = Engine.Prefab(new GameObject("Plane"));
 		planePrefab.AddComponent<Rigidbody>().useGravity = false;
 		PlaneController plane = planePrefab.AddComponent<PlaneController>();
+		// A new design carries the game's mark for a new plane, so the editor's test flight registers and flies it.
+		plane.config.url = "12345";
 		plane.centerOfGravity = Child("centerOfGravity", planePrefab.transform).transform;
 		plane.velocityRendererPrefab = linePrefab;
 		planePrefab.AddComponent<OrbitCameraSubject>().orbitNode = plane.centerOfGravity;
@@ -106,6 +108,8 @@ public static class Scenes
 		fuselage.physicalObj.AddComponent<CapsuleCollider>().direction = 2;
 		fuselage.radius = 0.5f;
 		fuselage.length = 4f;
+		fuselage.dragCoefficient = 0.5f;
+		fuselage.dragFrontalArea = 0.8f;
 		fuselagePrefab = fuselage.gameObject;
 
 		Powerplant powerplant = Part<Powerplant>("Powerplant", 80f);
@@ -120,6 +124,8 @@ public static class Scenes
 		powerplant.thrust = 3000f;
 		powerplant.reverseThrust = 1000f;
 		powerplant.propSize = 1f;
+		powerplant.dragCoefficient = 0.5f;
+		powerplant.dragFrontalArea = 0.3f;
 		powerplantPrefab = powerplant.gameObject;
 
 		LandingGear gear = Part<LandingGear>("LandingGear", 20f);
@@ -132,6 +138,8 @@ public static class Scenes
 		gear.wheelMesh = Child("wheelMesh", gear.transform);
 		gear.wheelMesh.transform.localPosition = new Vector3(0f, -1f, 0f);
 		gear.height = 1f;
+		gear.dragCoefficient = 1f;
+		gear.dragFrontalArea = 0.3f;
 		landingGearPrefab = gear.gameObject;
 
 		hierarchyLabelPrefab = Engine.Prefab(new GameObject("HierarchyLabel"));
@@ -351,31 +359,33 @@ public static class Scenes
 
 		if (level)
 		{
-			Magnet magnet = Add<Magnet>("Magnet");
+			// The level's content stands in the chunk that holds its place, so it moves with the world.
+			Transform centre = chunks.chunks[4].transform;
+			Magnet magnet = Add<Magnet>("Magnet", centre);
 			magnet.transform.position = new Vector3(0f, 120f, 200f);
 			magnet.pullRadius = 200f;
 			magnet.pullStrength = 2000f;
 
-			Gun gun = Add<Gun>("Gun");
+			Gun gun = Add<Gun>("Gun", centre);
 			gun.transform.position = new Vector3(100f, 0f, -300f);
 			gun.gameObject.AddComponent<MeshRenderer>();
 			gun.bulletTrailPrefab = bulletTrailPrefab;
 			gun.fireRadius = 300f;
 			gun.firePower = 2000f;
 
-			PlaneSpawner spawner = Add<PlaneSpawner>("PlaneSpawner");
+			PlaneSpawner spawner = Add<PlaneSpawner>("PlaneSpawner", centre);
 			spawner.transform.position = new Vector3(-100f, 0f, 200f);
 			spawner.spawnPoint = Child("spawnPoint", spawner.transform).transform;
 			spawner.spawnPoint.localPosition = new Vector3(0f, 5f, 0f);
 			spawner.lineRenderer = Add<LineRenderer>("lineRenderer", spawner.transform);
 			spawner.planeUrl = PlayerPrefs.GetString("lastConfig.url");
 
-			ProximityTrap trap = Add<ProximityTrap>("ProximityTrap");
+			ProximityTrap trap = Add<ProximityTrap>("ProximityTrap", centre);
 			trap.transform.position = new Vector3(0f, 300f, 0f);
 			trap.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 			trap.radius = 200f;
 
-			PlaneTrain train = Add<PlaneTrain>("PlaneTrain");
+			PlaneTrain train = Add<PlaneTrain>("PlaneTrain", centre);
 			train.transform.position = new Vector3(200f, 50f, -400f);
 			train.speed = new Vector3(0f, 0f, 20f);
 			train.isMoving = true;

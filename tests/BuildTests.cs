@@ -343,7 +343,7 @@ public class BuildTests
 	}
 
 	[Fact]
-	public void F9FliesTheSavedDesignFromThePassage()
+	public void F9FliesTheSavedDesignFromThePassageAndANewOneBeforeItIsSaved()
 	{
 		UISaveMenu saveMenu;
 		string url = WebTests.SaveNewDesign(out saveMenu).config.url;
@@ -354,6 +354,12 @@ public class BuildTests
 		PlaneController plane = AirTrafficController.Instance.currentController;
 		Assert.Equal(url, plane.config.url);
 		Assert.True(Vector3.Distance(new Vector3(0, 120, -400), plane.transform.position) < 5f);
+
+		OpenEditor();
+		BuildController.Instance.AddComponent(Scenes.fuselagePrefab);
+		TestGame.Tap(KeyCode.F9);
+		Scenes.Frames(2);
+		Assert.Equal("12345", AirTrafficController.Instance.currentController.config.url);
 	}
 
 	[Fact]

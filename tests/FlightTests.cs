@@ -138,6 +138,14 @@ public class FlightTests
 		}
 		// Only the wind's drag pushes the plane sideways.
 		Assert.True(plane.velocity.x > 0.05f);
+
+		// A wingless body with its engine at idle, once fast, falls slower than free fall.
+		string design = TestGame.Design;
+		plane = TestGame.Fly("Lift 2 free", design.Remove(design.IndexOf(@"""wing left"""), design.IndexOf(@"""powerplant") - design.IndexOf(@"""wing left""")), "0,3000,-400");
+		Scenes.Frames(500);
+		float speed = plane.velocity.magnitude;
+		Scenes.Frames(50);
+		Assert.InRange(plane.velocity.magnitude - speed, 1f, 9.5f);
 	}
 
 	[Fact]

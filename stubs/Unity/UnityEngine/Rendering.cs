@@ -53,6 +53,11 @@ namespace UnityEngine
 		{
 			return positions[index];
 		}
+
+		public int positionCount
+		{
+			get { return positions.Length; }
+		}
 	}
 
 	public class TextAsset : Object
