@@ -141,7 +141,8 @@ public class FlightTests
 
 		// A wingless body with its engine at idle, once fast, falls slower than free fall.
 		string design = TestGame.Design;
-		plane = TestGame.Fly("Lift 2 free", design.Remove(design.IndexOf(@"""wing left"""), design.IndexOf(@"""powerplant") - design.IndexOf(@"""wing left""")), "0,3000,-400");
+		int wings = design.IndexOf(@"""wing left""");
+		plane = TestGame.Fly("Lift 2 free", design.Remove(wings, design.IndexOf(@"""powerplant") - wings), "0,3000,-400");
 		Scenes.Frames(500);
 		float speed = plane.velocity.magnitude;
 		Scenes.Frames(50);
