@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class AirTrafficController : Singleton<AirTrafficController> {
@@ -75,8 +76,8 @@ public class AirTrafficController : Singleton<AirTrafficController> {
 			SetController(0);
 
 			// Stored as "x,y,z" strings under the lastConfig keys.
-			PlayerPrefs.SetString("lastConfig.position", string.Format("{0},{1},{2}", position.x, position.y, position.z));
-			PlayerPrefs.SetString("lastConfig.rotation", string.Format("{0},{1},{2}",rotation.x, rotation.y, rotation.z));
+			PlayerPrefs.SetString("lastConfig.position", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", position.x, position.y, position.z));
+			PlayerPrefs.SetString("lastConfig.rotation", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}",rotation.x, rotation.y, rotation.z));
 		}
 
 		return obj;

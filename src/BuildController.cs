@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.IO;
 using System;
 using System.Linq;
@@ -183,6 +184,7 @@ public class BuildController : Singleton<BuildController>
 			component.physicalObj.renderer.material = selectedMat;
 			component.centerOfGravity.gameObject.SetActive(true);
 			selectedComponent = component;
+			selectedAttachment = null;
 			selectedPlane = null;
 			editMenu.OnComponentSelected(component);
 		}
@@ -287,6 +289,10 @@ public class BuildController : Singleton<BuildController>
 			// the original. The selection does not change.
 			component.transform.localPosition = selectedComponent.transform.localPosition;
 			component.transform.localRotation = selectedComponent.transform.localRotation;
+			// The copy is not the selection, so it loses the selected look.
+			PlaneComponent copy = component.GetComponent<PlaneComponent>();
+			copy.physicalObj.renderer.material = unselectedMat;
+			copy.centerOfGravity.gameObject.SetActive(false);
 
 			PlaneComponent[] toClone = component.GetComponentsInChildren<PlaneComponent>();
 			foreach(PlaneComponent c in toClone) {
@@ -338,8 +344,8 @@ public class BuildController : Singleton<BuildController>
 
 		SpawnPoint spawnPoint = PlaneLoader.Instance.GetSpawnPoint("passage");
 		// The spawn pose is stored as "x,y,z" strings for the next scene to read.
-		PlayerPrefs.SetString("lastConfig.position", string.Format("{0},{1},{2}",spawnPoint.position.x,spawnPoint.position.y,spawnPoint.position.z));
-		PlayerPrefs.SetString("lastConfig.rotation", string.Format("{0},{1},{2}",spawnPoint.euler.x,spawnPoint.euler.y,spawnPoint.euler.z));
+		PlayerPrefs.SetString("lastConfig.position", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}",spawnPoint.position.x,spawnPoint.position.y,spawnPoint.position.z));
+		PlayerPrefs.SetString("lastConfig.rotation", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}",spawnPoint.euler.x,spawnPoint.euler.y,spawnPoint.euler.z));
 		Application.LoadLevel("Lift 2");
 	}
 

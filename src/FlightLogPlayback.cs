@@ -28,6 +28,7 @@ public class FlightLogPlayback : MonoBehaviour {
 			{
 				reader = new StreamReader("log.txt");
 				playbackLines = reader.ReadToEnd().Split(';');
+				reader.Close();
 				// Entries end with ';', so the empty last piece is dropped. For example, "a;b;"
 				// gives 3 pieces and 2 entries.
 				playbackCount = playbackLines.Length - 1;

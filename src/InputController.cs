@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Reads keyboard and gamepad for the flight scene. The axis getters read padState cached in
@@ -129,12 +130,12 @@ public class InputController : Singleton<InputController>
 		if(Input.GetKeyDown(KeyCode.F1) || padState.BackClicked)
 		{
 			// Expects "x,y,z" strings as written by MainMenuController. float.Parse throws on a
-			// missing or malformed part, and both sides use the current culture.
+			// missing or malformed part, and both sides use the invariant culture.
 			PlaneConfig restoreConfig = PlaneConfig.Last();
 			string[] position = PlayerPrefs.GetString("lastConfig.position").Split(new char[]{','});
 			string[] rotation = PlayerPrefs.GetString("lastConfig.rotation").Split(new char[]{','});
-			Vector3 pos = new Vector3(float.Parse(position[0]), float.Parse(position[1]), float.Parse(position[2]));
-			Vector3 rot = new Vector3(float.Parse(rotation[0]), float.Parse(rotation[1]), float.Parse(rotation[2]));
+			Vector3 pos = new Vector3(float.Parse(position[0], CultureInfo.InvariantCulture), float.Parse(position[1], CultureInfo.InvariantCulture), float.Parse(position[2], CultureInfo.InvariantCulture));
+			Vector3 rot = new Vector3(float.Parse(rotation[0], CultureInfo.InvariantCulture), float.Parse(rotation[1], CultureInfo.InvariantCulture), float.Parse(rotation[2], CultureInfo.InvariantCulture));
 
 			Singleton<AirTrafficController>.Instance.Create(restoreConfig, pos, rot);
 		}

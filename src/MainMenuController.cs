@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class MainMenuController : MonoBehaviour
@@ -120,10 +121,10 @@ public class MainMenuController : MonoBehaviour
 		selectedConfig.Save();
 
 		SpawnPoint sp = Singleton<PlaneLoader>.Instance.GetSpawnPoint("passage");
-		// Written as "x,y,z" and parsed back by MapController and the F1 restore. The spawn is
-		// always "passage".
-		PlayerPrefs.SetString("lastConfig.position", string.Format("{0},{1},{2}", sp.position.x, sp.position.y, sp.position.z));
-		PlayerPrefs.SetString("lastConfig.rotation", string.Format("{0},{1},{2}", sp.euler.x, sp.euler.y, sp.euler.z));
+		// Written as "x,y,z" in the invariant culture and parsed back by MapController and the F1
+		// restore. The spawn is always "passage".
+		PlayerPrefs.SetString("lastConfig.position", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", sp.position.x, sp.position.y, sp.position.z));
+		PlayerPrefs.SetString("lastConfig.rotation", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", sp.euler.x, sp.euler.y, sp.euler.z));
 	
 
 		Logger.LogPlay(selectedConfig.url);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class MapController : MonoBehaviour
 {
@@ -18,8 +19,8 @@ public class MapController : MonoBehaviour
 				PlaneConfig restoreConfig = PlaneConfig.Last();
 				string[] position = PlayerPrefs.GetString("lastConfig.position").Split(new char[]{','});
 				string[] rotation = PlayerPrefs.GetString("lastConfig.rotation").Split(new char[]{','});
-				Vector3 pos = new Vector3(float.Parse(position[0]), float.Parse(position[1]), float.Parse(position[2]));
-				Vector3 rot = new Vector3(float.Parse(rotation[0]), float.Parse(rotation[1]), float.Parse(rotation[2]));
+				Vector3 pos = new Vector3(float.Parse(position[0], CultureInfo.InvariantCulture), float.Parse(position[1], CultureInfo.InvariantCulture), float.Parse(position[2], CultureInfo.InvariantCulture));
+				Vector3 rot = new Vector3(float.Parse(rotation[0], CultureInfo.InvariantCulture), float.Parse(rotation[1], CultureInfo.InvariantCulture), float.Parse(rotation[2], CultureInfo.InvariantCulture));
 
 				Singleton<AirTrafficController>.Instance.Create(restoreConfig, pos, rot);
 

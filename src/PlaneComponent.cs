@@ -355,9 +355,9 @@ public class PlaneConfig { //relevant properties of our plane configuration.
 
 	// get
 	public static PlaneConfig Last() {
-		// If nothing was saved, the PlayerPrefs defaults give dbid 0 and empty strings.
+		// If nothing was saved, the defaults give dbid -1 and empty strings.
 		return new PlaneConfig {
-			dbid			= PlayerPrefs.GetInt("lastConfig.dbid"),
+			dbid			= PlayerPrefs.GetInt("lastConfig.dbid", -1),
 			config			= PlayerPrefs.GetString("lastConfig.config"),
 			name			= PlayerPrefs.GetString("lastConfig.name"),
 			url				= PlayerPrefs.GetString("lastConfig.url"),

@@ -238,9 +238,8 @@ public class PlaneController : MonoBehaviour {
     float brakeTorque = currentBrakes * 2000.0f;
     foreach (LandingGear lg in landingGear) {
       if (lg != null && lg.wheel != null) {
-        // Torque is scaled by currentBrakes twice, so it grows with its square. A setting of 0.5
-        // gives 500.
-        lg.wheel.brakeTorque = currentBrakes * brakeTorque;
+        // A setting of 0.5 gives 1000.
+        lg.wheel.brakeTorque = brakeTorque;
       }
     }
 

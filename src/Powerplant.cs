@@ -24,15 +24,13 @@ public class Powerplant : PlaneComponent {
 	public float propSize;
 	public bool debugThrust = true;
 	
-	/// <summary>
-	/// reverseThrust is not written, so a reloaded engine gets reverse thrust equal to thrust.
-	/// </summary>
 	public override void ToJSON (ref JSONClass json)
 	{
 		JSONClass j = new JSONClass();
 		j.Add("radius", new JSONData(radius));
 		j.Add("length", new JSONData(length));
 		j.Add("thrust", new JSONData(thrust));
+		j.Add("reverseThrust", new JSONData(reverseThrust));
 		j.Add("propSize", new JSONData(propSize));
 		
 		base.ToJSON(ref j);

@@ -280,7 +280,16 @@ public class UIEditMenu : UIBuildMenu
 	public void OnPlaneChanged()
 	{
 		if (editPlane != null)
+		{
 			editPlane.name = planeNameInput.value;
+			editPlane.throttleSpeed = float.Parse(planeThrottleInput.value);
+			editPlane.yawSpeed = float.Parse(planeYawInput.value);
+			editPlane.pitchSpeed = float.Parse(planePitchInput.value);
+			editPlane.rollSpeed = float.Parse(planeRollInput.value);
+			editPlane.maxYaw = float.Parse(planeMaxYawInput.value);
+			editPlane.maxPitch = float.Parse(planeMaxPitchInput.value);
+			editPlane.maxRoll = float.Parse(planeMaxRollInput.value);
+		}
 	}
 	
 	//------------------------------------------

@@ -113,10 +113,9 @@ public class UIHierarchyMenu : UIBuildMenu
             }
 
             // go through parts
-            for (int i = 0; i < root.attachments.Count; i++)
+            for (int i = 0; i < root.attachments.Count && i < this.attachmentLabels.Length; i++)
             {
-                // There are only 10 attachment labels, so this index runs past the array once a
-                // plane has more than 10 attachments.
+                // There are only 10 attachment labels, so attachments past the tenth get no label.
                 this.attachmentLabels[i].gameObject.SetActive(true);
                 this.attachmentLabels[i].label.text = root.attachments[i].planeConfig + "(Attachment)";
                 this.attachmentLabels[i].attachment = root.attachments[i];

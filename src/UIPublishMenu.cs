@@ -93,6 +93,13 @@ public class UIPublishMenu : UIBuildMenu
 					// parse contents and get the newly assigned url
 					SimpleJSON.JSONNode json = SimpleJSON.JSON.Parse(PlaneUploader.Instance.response);
 					Debug.Log("UIPublishMenu PlaneUploader response: " + json.ToString());
+					// A request can complete without a transport error and still carry "response":
+					// "FAIL" in its body; the plane then stays as it was.
+					if (json["response"] == "FAIL")
+					{
+						responseLabel.text = "Publishing failed.";
+						return;
+					}
 					
 					PlaneController controller = BuildController.Instance.planeController;
 					// The service assigns the url in the "url" field of the JSON response.

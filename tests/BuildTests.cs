@@ -199,12 +199,19 @@ public class BuildTests
 	}
 
 	[Fact]
-	public void TypingTheNameRenamesThePlane()
+	public void PlaneEditsApplyAndTypingTheNameRenamesThePlane()
 	{
 		OpenEditor();
-		BuildController.Instance.editMenu.planeNameInput.value = "Swift";
+		UIEditMenu edit = BuildController.Instance.editMenu;
+		edit.planeNameInput.value = "Swift";
 		Scenes.Frames(1);
 		Assert.Equal("Swift", BuildController.Instance.planeController.name);
+
+		edit.planeThrottleInput.value = "15";
+		edit.planeMaxRollInput.value = "45";
+		edit.OnPlaneChanged();
+		Assert.Equal(15f, BuildController.Instance.planeController.throttleSpeed);
+		Assert.Equal(45f, BuildController.Instance.planeController.maxRoll);
 	}
 
 	[Fact]
@@ -242,6 +249,13 @@ public class BuildTests
 		for (int i = 0; i < 11; i++)
 			build.AddAttachment();
 		Assert.Equal(10, plane.attachments.Count);
+		// A loaded design can bring more than the ten labels; the parts are listed all the same.
+		plane.AddAttachment(new Attachment());
+		build.AddComponent(Scenes.fuselagePrefab);
+		Scenes.Frames(1);
+		UIHierarchyMenu menu = TestGame.Find<UIHierarchyMenu>();
+		Assert.Equal(10, menu.attachmentLabels.Count(l => l.gameObject.activeSelf));
+		Assert.Single(Labels(menu));
 
 		Attachment attachment = plane.attachments[0];
 		build.SelectAttachment(attachment);
@@ -335,6 +349,12 @@ public class BuildTests
 		Assert.Equal("Publishing successful. Link copied to clipboard:\n\nhttp://www.planes.example/lift/" + config.url, publish.responseLabel.text);
 		Assert.False(build.fileMenu.publishButton.activeSelf);
 		Assert.False(build.fileMenu.saveButton.activeSelf);
+
+		string url = config.url;
+		publish.OnPublishClicked();
+		Scenes.Frames(3);
+		Assert.Equal("Publishing failed.", publish.responseLabel.text);
+		Assert.Equal(url, config.url);
 
 		publish.OnDoneClicked();
 		Scenes.Frames(1);
@@ -461,6 +481,7 @@ public class BuildTests
 		PlaneController copy = PlaneCreator.Instance.CreatePlane(new PlaneConfig { config = config }, Vector3.zero, Vector3.zero).GetComponent<PlaneController>();
 		build.planeController = copy;
 		AssertSameConfig(JSON.Parse(config), JSON.Parse(build.BuildConfig()), "plane");
+		Assert.Equal(1000f, copy.GetComponentsInChildren<Powerplant>().Single().reverseThrust);
 		Attachment attachment = Assert.Single(copy.attachments);
 		Assert.True(attachment.fullThrottleOnRelease);
 		Assert.False(attachment.spawnOnLoad);

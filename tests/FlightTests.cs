@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -80,6 +81,26 @@ public class FlightTests
 		TestGame.Start("Lift 2 free");
 		Scenes.Frames(2);
 		Assert.Equal("Menu", Application.loadedLevelName);
+
+		// Where the decimal separator is a comma, the pose still reads back, also for the F1 respawn.
+		CultureInfo culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		culture.NumberFormat.NumberDecimalSeparator = ",";
+		culture.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = culture;
+		try
+		{
+			Vector3 pose = new Vector3(30.5f, 200, -100.5f);
+			plane = TestGame.Fly("Lift 2 free", TestGame.Design, "30.5,200,-100.5", "0,90,0");
+			Assert.True(Vector3.Distance(pose, plane.transform.position) < 0.1f);
+			TestGame.Tap(KeyCode.F1);
+			Scenes.Frames(1);
+			Assert.True(Vector3.Distance(pose, AirTrafficController.Instance.controllers[1].transform.position) < 0.5f);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = before;
+		}
 	}
 
 	[Fact]

@@ -126,10 +126,10 @@ namespace UnityEngine
 			values[key] = value;
 		}
 
-		public static int GetInt(string key)
+		public static int GetInt(string key, int defaultValue = 0)
 		{
 			object value;
-			return values.TryGetValue(key, out value) && value is int ? (int)value : 0;
+			return values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
 		}
 
 		public static void DeleteAll()
