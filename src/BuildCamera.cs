@@ -41,7 +41,6 @@ public class BuildCamera : MonoBehaviour
 
 		if (lookAt != null) {
 			// handle zoom and slerp
-			float tmpX = x;
 			// Negated so scrolling forward shrinks the distance and zooms in.
 			float tmpY = -Input.GetAxis("Mouse ScrollWheel")*zoomSpeed;
 			
@@ -51,7 +50,7 @@ public class BuildCamera : MonoBehaviour
 
 			currentFollowDistance = Mathf.Clamp(currentFollowDistance + tmpY, minFollowDistance, maxFollowDistance);
 			
-			Quaternion rotation = Quaternion.Euler(y, tmpX, 0); //gathering our current x and y values and plugging them in to the Quaternion variable we made - so we can use it to position stuff
+			Quaternion rotation = Quaternion.Euler(y, x, 0); //gathering our current x and y values and plugging them in to the Quaternion variable we made - so we can use it to position stuff
 
 			// Eases toward the target rather than snapping. At 60 fps the factor is about 0.17 per
 			// frame. Once deltaTime exceeds 0.1 the factor passes 1 and Slerp lands on the target.

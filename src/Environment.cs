@@ -63,7 +63,7 @@ public class Environment : Singleton<Environment>
     {
         currentWindDirection = windMinDirection.forward;
         // Integer Random.Range excludes 360, so the yaw is a whole degree from 0 to 359.
-        windDirection.localEulerAngles = new Vector3(0f, (float)Random.Range(0, 360), 0f);
+        windDirection.localEulerAngles = new Vector3(0f, Random.Range(0, 360), 0f);
     }
 
     void Update()

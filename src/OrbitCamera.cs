@@ -46,16 +46,12 @@ public class OrbitCamera : MonoBehaviour
 		
 		if(cameraSubject != null)
 		{
-			// A local copy that shadows the field for this block.
-			var x = this.x;
 			// Negated so scrolling up shortens the follow distance.
 			var zoom = -Input.GetAxis("Mouse ScrollWheel") * zoomSpeed;
 			y = ClampAngle(y, yMinLimit, yMaxLimit);
 
 			currentFollowDistance = Mathf.Clamp(currentFollowDistance + zoom, minFollowDistance, maxFollowDistance);
 
-			var orbitSubject = cameraSubject.GetComponent<OrbitCameraSubject>();
-			
 			Quaternion rotation = Quaternion.Euler(y, x, 0);
 
 			// The factor is deltaTime × 10, so at 60 fps the camera covers about a sixth of the

@@ -75,7 +75,7 @@ public class PlaneLoader : Singleton<PlaneLoader> {
 				for (int i = 0; i < count; i++)
 				{					
 					JSONNode node = result[i];
-					string url = (string)node["url"];
+					string url = node["url"];
 					PlaneConfig config = null;
 					
 					// main copy the config if we have it already
@@ -89,19 +89,19 @@ public class PlaneLoader : Singleton<PlaneLoader> {
 						config = new PlaneConfig();
 					}
 
-					config.url = (string)node["url"];
-					config.name = (string)node["name"];
-					config.author = (string)node["author"];
+					config.url = node["url"];
+					config.name = node["name"];
+					config.author = node["author"];
 					config.isPublished = node["public"].AsInt == 1 ? true : false;
 					// Config, dbid and notes change only when the response carries a config. A
 					// list-only response keeps an earlier full config.
 					if (node["config"] != null && node["config"] != string.Empty)
 					{
-						config.config = (string)node["config"];
+						config.config = node["config"];
 						config.dbid = node["dbid"].AsInt;
-						config.notes = (string)node["notes"];
+						config.notes = node["notes"];
 					}
-					SetConfig((string)node["url"], config);
+					SetConfig(node["url"], config);
 					Debug.Log("PlaneLoader loaded: " + config.name);
 				}
 						
@@ -123,7 +123,7 @@ public class PlaneLoader : Singleton<PlaneLoader> {
 			string planeId = planesQueue.Dequeue();
 			// Constants.version fills both {0} and {2}. An empty id asks for full=0, any other id
 			// for full=1.
-			listWWW = new WWW(string.Format(GET_PLANES, new object[] {Constants.version, planeId, Constants.version, planeId == string.Empty ? "0" : "1"}));
+			listWWW = new WWW(string.Format(GET_PLANES, Constants.version, planeId, Constants.version, planeId == string.Empty ? "0" : "1"));
 			Debug.Log(listWWW.url);
 		}
 	}

@@ -119,9 +119,7 @@ public class UIHierarchyMenu : UIBuildMenu
                 this.attachmentLabels[i].gameObject.SetActive(true);
                 this.attachmentLabels[i].label.text = root.attachments[i].planeConfig + "(Attachment)";
                 this.attachmentLabels[i].attachment = root.attachments[i];
-                // The casts to object make this a reference comparison, whatever equality the
-                // attachment type defines.
-                if ((object)BuildController.Instance.selectedAttachment == (object)root.attachments[i])
+                if (BuildController.Instance.selectedAttachment == root.attachments[i])
                 {
                     this.attachmentLabels[i].label.color = Color.green;
                 }
