@@ -42,13 +42,13 @@ public class BuildCamera : MonoBehaviour
 		if (lookAt != null) {
 			// handle zoom and slerp
 			// Negated so scrolling forward shrinks the distance and zooms in.
-			float tmpY = -Input.GetAxis("Mouse ScrollWheel")*zoomSpeed;
+			float zoom = -Input.GetAxis("Mouse ScrollWheel")*zoomSpeed;
 			
 			// Clamped after all input has been applied, so no input source can push pitch past the
 			// limits.
 			y = ClampAngle(y, yMinLimit, yMaxLimit);
 
-			currentFollowDistance = Mathf.Clamp(currentFollowDistance + tmpY, minFollowDistance, maxFollowDistance);
+			currentFollowDistance = Mathf.Clamp(currentFollowDistance + zoom, minFollowDistance, maxFollowDistance);
 			
 			Quaternion rotation = Quaternion.Euler(y, x, 0); //gathering our current x and y values and plugging them in to the Quaternion variable we made - so we can use it to position stuff
 

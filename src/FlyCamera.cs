@@ -14,20 +14,20 @@ public class FlyCamera : MonoBehaviour {
 	{
 		if(controller != null)
 		{
-			float roll = -Input.GetAxis("Mouse ScrollWheel") * zoomSpeed;
-			followDistance += roll;
+			float zoom = -Input.GetAxis("Mouse ScrollWheel") * zoomSpeed;
+			followDistance += zoom;
 
 			lookTransform.position = controller.centerOfGravity.position;
 
 			
 			// Below speed 5 the camera follows the nose instead of the flight path.
 			Vector3 forward = controller.velocity.magnitude >= 5f ? controller.velocity : controller.centerOfGravity.forward;
-			Quaternion lerpMagnitude = Quaternion.LookRotation(forward.normalized, controller.centerOfGravity.up);
+			Quaternion velocityRotation = Quaternion.LookRotation(forward.normalized, controller.centerOfGravity.up);
 
 
 
 			Quaternion verticalLock = controller.centerOfGravity.rotation;
-				verticalLock = lerpMagnitude;
+				verticalLock = velocityRotation;
 
 			float velocityAngle = Quaternion.Angle(lookTransform.rotation, verticalLock);
 

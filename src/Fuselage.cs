@@ -43,18 +43,18 @@ public class Fuselage : PlaneComponent {
 
 	public override void ToJSON (ref JSONClass json)
 	{
-		JSONClass wingResult = new JSONClass();
+		JSONClass data = new JSONClass();
 		
-		wingResult.Add("type", new JSONData("cylinder"));
-		wingResult.Add("radius", new JSONData(radius));
-		wingResult.Add("length", new JSONData(length));
-		wingResult.Add("width", new JSONData(width));
-		wingResult.Add("height", new JSONData(height));
+		data.Add("type", new JSONData("cylinder"));
+		data.Add("radius", new JSONData(radius));
+		data.Add("length", new JSONData(length));
+		data.Add("width", new JSONData(width));
+		data.Add("height", new JSONData(height));
 		
-		base.ToJSON(ref wingResult);
+		base.ToJSON(ref data);
 		
 		string name = "fuselage " + this.name;
 		
-		json.Add(name, wingResult);
+		json.Add(name, data);
 	}
 }

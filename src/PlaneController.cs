@@ -316,18 +316,18 @@ public class PlaneController : MonoBehaviour {
       CalculateCOG();
 
       // calculate each component.
-      foreach (PlaneComponent wing in components) {
-        if (wing != null) {
+      foreach (PlaneComponent component in components) {
+        if (component != null) {
           // Components are calculated even in edit mode. Forces are applied only outside it.
-          wing.Calculate(delta);
+          component.Calculate(delta);
         }
       }
 
       // if not at design time, apply forces.
       if (!inEditMode) {
-        foreach (PlaneComponent wing in components) {
-          if (wing != null) {
-            wing.ApplyForces(parentBody);
+        foreach (PlaneComponent component in components) {
+          if (component != null) {
+            component.ApplyForces(parentBody);
           }
         }
       }

@@ -68,9 +68,9 @@ public class PlaneSpawner : MonoBehaviour {
 					
 					if (nearestDist < fireDist)
 					{
-						PlaneController o = planeObj.GetComponent<PlaneController>();
-						o.OnEdit(false);
-						o.currentThrottle = 1f;
+						PlaneController controller = planeObj.GetComponent<PlaneController>();
+						controller.OnEdit(false);
+						controller.currentThrottle = 1f;
 						// fired is never reset, so aiming and launching happen only once.
 						fired = true;
 						lineRenderer.gameObject.SetActive(true);

@@ -60,9 +60,9 @@ public class UIHierarchyMenu : UIBuildMenu
         for (int i = 0; i < 20; i++)
         {
             GameObject labelGo = NGUITools.AddChild(this.hierarchyLabelRoot, this.hierarchyLabelPrefab);
-            UIHierarchyLabel menu = labelGo.GetComponent<UIHierarchyLabel>();
-            this.hierarchyLabels[i] = menu;
-            menu.menu = this;
+            UIHierarchyLabel label = labelGo.GetComponent<UIHierarchyLabel>();
+            this.hierarchyLabels[i] = label;
+            label.menu = this;
         }
 
         // setup attachment labels
@@ -70,8 +70,8 @@ public class UIHierarchyMenu : UIBuildMenu
         for (int i = 0; i < 10; i++)
         {
             GameObject labelGo = NGUITools.AddChild(this.attachmentLabelRoot, this.attachmentLabelPrefab);
-            UIAttachmentLabel menu = labelGo.GetComponent<UIAttachmentLabel>();
-            this.attachmentLabels[i] = menu;
+            UIAttachmentLabel label = labelGo.GetComponent<UIAttachmentLabel>();
+            this.attachmentLabels[i] = label;
             this.attachmentLabels[i].transform.localPosition = new Vector3(0, -20 * i, 0);
         }
     }

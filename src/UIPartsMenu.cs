@@ -27,8 +27,8 @@ public class UIPartsMenu : UIBuildMenu
         for (int i = 0; i < 20; i++)
         {
             GameObject labelGo = NGUITools.AddChild(this.partsLabelRoot, this.partsLabelPrefab);
-            UIPartsLabel menu = labelGo.GetComponent<UIPartsLabel>();
-            this.partsLabels[i] = menu;
+            UIPartsLabel label = labelGo.GetComponent<UIPartsLabel>();
+            this.partsLabels[i] = label;
         }
     }
 

@@ -42,8 +42,8 @@ public class UIPublishMenu : UIBuildMenu
 		PlaneController controller = BuildController.Instance.planeController;
 		
 		// The config must be filled in before Upload, which is given the controller.
-		string pc = BuildController.Instance.BuildConfig();
-		controller.config.config = pc;
+		string config = BuildController.Instance.BuildConfig();
+		controller.config.config = config;
 		controller.config.name = controller.name;
 		controller.config.author = authorInput.value;
 		controller.config.notes = commentInput.value;

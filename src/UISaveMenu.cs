@@ -21,8 +21,8 @@ public class UISaveMenu : UIBuildMenu
 		// save the plane
 		PlaneController controller = BuildController.Instance.planeController;
 		
-		string pc = BuildController.Instance.BuildConfig();
-		controller.config.config = pc;
+		string config = BuildController.Instance.BuildConfig();
+		controller.config.config = config;
 		controller.config.name = controller.name;
 		
 		// upload the plane
