@@ -85,39 +85,39 @@ public class InputController : Singleton<InputController>
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha2))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(1);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(1);
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha3))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(2);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(2);
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha4))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(3);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(3);
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha5))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(4);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(4);
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha6))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(5);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(5);
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha7))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(6);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(6);
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha8))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(7);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(7);
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha9))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(8);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(8);
 			}
 			if(Input.GetKeyDown(KeyCode.Alpha0))
 			{
-				var succes = Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(9);
+				Singleton<AirTrafficController>.Instance.currentController.ReleaseAttachment(9);
 			}
 		}
 

@@ -42,7 +42,7 @@ public class PlaneComponent : MonoBehaviour {
 	public float breakG = 5.0f;
 
 	// break stuff a bit
-	public bool isBreakNowDo = false;
+	public bool isBreakPending = false;
 	public bool isBroken = false;
 	public Vector3 breakVelocity = Vector3.zero;
 
@@ -137,9 +137,9 @@ public class PlaneComponent : MonoBehaviour {
 		DrawDebug();
 		// Breaking waits until LateUpdate and needs a controller. It is skipped while this object
 		// has its own rigidbody.
-		if (isBreakNowDo && controller != null && rigidbody == null) {
+		if (isBreakPending && controller != null && rigidbody == null) {
 			Break();
-			isBreakNowDo = false;
+			isBreakPending = false;
 		}
 	}
 
@@ -205,7 +205,7 @@ public class PlaneComponent : MonoBehaviour {
 				localVelocity = (transform.position - prevPosition) / timestep;
 
 				// hack for breaking apart due to speeding in the other direction
-				if (isBreakable && !isBreakNowDo && !controller.inEditMode) {
+				if (isBreakable && !isBreakPending && !controller.inEditMode) {
 					// Chance to break grows with the change in velocity since the last step. Below
 					// 20 it never breaks, at 30 the chance is about 20%, and from 150 up it always
 					// breaks.
@@ -216,7 +216,7 @@ public class PlaneComponent : MonoBehaviour {
 							// this is neccesary because the localVelocity changes storing this value
 							// causes it to use the same velocity as when it broke. Or something.
 							breakVelocity = prevLocalVelocity;
-							isBreakNowDo = true;
+							isBreakPending = true;
 						}
 					}
 				}
@@ -287,7 +287,7 @@ public class PlaneComponent : MonoBehaviour {
 	public virtual void StartBreak()
 	{
 		breakVelocity = localVelocity;
-		isBreakNowDo = true;
+		isBreakPending = true;
 	}
 
 	public virtual void RebuildMesh()

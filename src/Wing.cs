@@ -254,13 +254,12 @@ public class Wing : PlaneComponent {
 		// parasitic drag coefficient by example.
 		float parasiticCoefficient = 0.02f;
 		float liftCoefficient = this.liftCoefficientDrag;
-		float PI = 3.14159265f;
 		float e = oswaldEfficiency;
 		float ar = wingAspectRatio;
 
-		inducedDragCoefficient = parasiticCoefficient + Mathf.Pow (liftCoefficient, 2) / (PI * e * ar);
-		// The curve value plus the same 0.02 parasitic term.
-		dragCoefficient = liftCoefficientDrag + 0.02f;
+		inducedDragCoefficient = parasiticCoefficient + Mathf.Pow (liftCoefficient, 2) / (Mathf.PI * e * ar);
+		// The curve value plus the same parasitic term.
+		dragCoefficient = liftCoefficientDrag + parasiticCoefficient;
 	}
 
 	private void CalculateParasiticDrag() {
@@ -280,11 +279,10 @@ public class Wing : PlaneComponent {
 		float standardAirDensity = 1.225f;
 		// Equivalent airspeed equals true airspeed at standard density 1.225.
 		float equivVel = relativeVel * Mathf.Sqrt (airDensity / standardAirDensity);
-		float PI = 3.14159265f;
 
 		// The speed check keeps a zero airspeed from dividing by zero.
 		inducedDrag = (relativeVel > 0) ? 
-			Mathf.Pow (weight, 2) / (0.5f * standardAirDensity * Mathf.Pow (equivVel, 2) * wingArea * PI * efficiency * aspectRatio) : 0f;
+			Mathf.Pow (weight, 2) / (0.5f * standardAirDensity * Mathf.Pow (equivVel, 2) * wingArea * Mathf.PI * efficiency * aspectRatio) : 0f;
 	}
 
 }

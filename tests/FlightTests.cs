@@ -476,11 +476,11 @@ public class FlightTests
 		int count = 0;
 		for (int i = 0; i < 200; i++)
 		{
-			part.isBreakNowDo = false;
+			part.isBreakPending = false;
 			part.localVelocity = Vector3.zero;
 			part.prevPosition = part.transform.position - new Vector3(0f, 0f, change * 0.02f);
 			part.Calculate(0.02f);
-			if (part.isBreakNowDo)
+			if (part.isBreakPending)
 				count++;
 		}
 		return count;
